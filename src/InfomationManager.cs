@@ -1,0 +1,35 @@
+using System.Linq.Expressions;
+using UnityEngine;
+using TMPro;
+
+public class InfomationManager : MonoBehaviour
+{
+    [SerializeField]protected TextMeshProUGUI txtCoin;
+    [SerializeField]protected TextMeshProUGUI txtJob;
+    [SerializeField]protected TextMeshProUGUI txtTotalPlayed;
+    [SerializeField]protected TextMeshProUGUI txtBestHand;
+    [SerializeField]protected TextMeshProUGUI txtPlaySince;
+    [SerializeField]protected TextMeshProUGUI txtBiggestPotWon;
+
+    private PlayerInfomation player;
+    private void Awake()
+    {
+        player = new PlayerInfomation();
+        player.coin = 9000000;
+        player.Job = "Farmer";
+        player.totalPlayed = 5555;
+        player.playSince = "30/12/2030";
+        player.bestHand = "Full house";
+        player.biggestPotWon = 500000;
+    }
+
+    private void OnEnable()
+    {
+        txtCoin.text = "$ " + player.coin;
+        txtJob.text = player.Job;
+        txtTotalPlayed.text = player.totalPlayed.ToString();
+        txtBestHand.text = player.bestHand;
+        txtPlaySince.text = player.playSince;
+        txtBiggestPotWon.text = "$ " + player.biggestPotWon;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SettingManager : MonoBehaviour
+{
+    public void Close()
+    {
+        gameObject.SetActive(false);
+    }
+}
