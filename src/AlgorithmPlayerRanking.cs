@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using Logics;
 
 /// <summary>
 /// Ranks each player's cards by hand type.

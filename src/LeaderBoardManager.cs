@@ -178,8 +178,8 @@ public class LeaderBoardManager : MonoBehaviour
                 string nickName = jsondata[i]["NickName"].ToString();
                 long gold = long.Parse(jsondata[i]["Gold"].ToString());
 
-                bool isOnline = jsondata[i]["IsOnline"].GetBoolean();
-                bool gender = jsondata[i]["Gender"].GetBoolean();
+                bool isOnline = (bool)jsondata[i]["IsOnline"];
+                bool gender = (bool)jsondata[i]["Gender"];
 
                 InfoLeaderBoard info = new InfoLeaderBoard();
                 info.Rank = rank;

@@ -1,0 +1,5 @@
+public class BuyIn
+{
+    public float min;
+    public float max;
+}

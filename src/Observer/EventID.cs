@@ -1,0 +1,12 @@
+namespace Observer
+{
+    public enum EventID
+    {
+        UpdatePlayerInfo,
+        ShowPanelRBet,
+        ShowPanelChat,
+        ShowPanelEmotion,
+        LoadingConnect,
+        JoinedGame
+    }
+}

@@ -1,0 +1,7 @@
+public enum TypeCard
+{
+    SPADES,
+    HEARTS,
+    DIAMONDS,
+    CLUBS
+}

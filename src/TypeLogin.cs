@@ -1,0 +1,8 @@
+public enum TypeLogin
+{
+    Normal,
+    Facebook,
+    GameCenter,
+    Google,
+    Guest
+}
