@@ -43,6 +43,7 @@ public class PlayerInfomation
 
     public void Fill(string json)
     {
+        JsonUtility.FromJsonOverwrite(json, this);
     }
     #endregion
 }

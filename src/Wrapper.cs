@@ -90,9 +90,11 @@ public class JsonHelper
 
     public static void SaveToFile(string json, string pathSave)
     {
+        System.IO.File.WriteAllText(pathSave, json);
     }
 
     public static void SaveToPrefs(string json, string keySave)
     {
+        PlayerPrefs.SetString(keySave, json);
     }
 }
