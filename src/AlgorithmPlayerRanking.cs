@@ -18,10 +18,11 @@ public class AlgorithmPlayerRanking
             results.Add(AlgorithmPoker.GetRanking(cards));
         }
 
-        // Orders results by hand type, highest first, and logs the best type; the returned index
-        // stays -1.
+        // Orders results by hand type, highest first, logs the best type and returns the index of
+        // the player who holds it (the first such player on a tie).
         var counts = results.OrderByDescending(c => (int)c.type);
         Debug.Log(counts.FirstOrDefault().type);
+        win = results.IndexOf(counts.FirstOrDefault());
 
         return win;
     }

@@ -1,0 +1,19 @@
+// The game server stand-in's start: dotnet run --project stubs/Server -- [httpPort] [tcpPort]
+using System;
+using System.Threading;
+
+namespace GameServerStub
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int httpPort = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            int tcpPort = args.Length > 1 ? int.Parse(args[1]) : 8888;
+            UnityEngine.Debug.Quiet = true;
+            var server = new GameServer(httpPort, tcpPort);
+            server.Start();
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}
