@@ -14,13 +14,7 @@ public class InfomationManager : MonoBehaviour
     private PlayerInfomation player;
     private void Awake()
     {
-        player = new PlayerInfomation();
-        player.coin = 9000000;
-        player.Job = "Farmer";
-        player.totalPlayed = 5555;
-        player.playSince = "30/12/2030";
-        player.bestHand = "Full house";
-        player.biggestPotWon = 500000;
+        player = Singleton<ApiManager>.Instance.Player;
     }
 
     private void OnEnable()

@@ -152,6 +152,7 @@ public class PlayerHandler : MonoBehaviour
 
     public void CardCodeText(int code)
     {
+        _cardCode.text = GetNameByCardCode(code);
     }
 
     public void SetTextCall(DoWhat dowhat = DoWhat.None, string text = "")

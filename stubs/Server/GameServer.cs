@@ -166,7 +166,11 @@ namespace GameServerStub
             return account;
         }
 
-        private static string Reply(PlayerInfomation info) { return UnityEngine.JsonUtility.ToJson(info); }
+        private static string Reply(PlayerInfomation info)
+        {
+            info.coin = info.gold;
+            return UnityEngine.JsonUtility.ToJson(info);
+        }
         private static string Error(int code, string message) { return Reply(new PlayerInfomation { errorCode = code, statusErrorCode = message }); }
 
         private void MapApi(WebApplication app)
