@@ -131,7 +131,6 @@ public static class Scenes
             {
                 new IAPPack { name = "Pack 1", idProduct = IAPData.PACK_PACK1, idPackAndroid = "pack1", receiveCoin = 10000, shop = ShopType.Coin },
                 new IAPPack { name = "Pack 2", idProduct = IAPData.PACK_PACK2, idPackAndroid = "pack2", receiveCoin = 50000, salePercent = 20, shop = ShopType.Coin },
-                new IAPPack { name = "Remove ads", idProduct = IAPData.PACK_REMOVE_ADS, idPackAndroid = "remove_ads", type = UnityEngine.Purchasing.ProductType.NonConsumable },
             }));
             iap.SetActive(true);
 
@@ -227,8 +226,8 @@ public static class Scenes
         for (int i = 1; i <= 3; i++)
         {
             var level = Add<LevelButton>(Obj("Level" + i, canvas), ("roomPanel", roomPanel), ("canvas", canvas));
-            Part(level, "btnNormal", level.transform);
-            Part(level, "btnPressed", level.transform, false);
+            Part(level, "btnNormal", level.transform).AddComponent<Image>().sprite = Sprite("level" + i);
+            Part(level, "btnPressed", level.transform, false).AddComponent<Image>().sprite = Sprite("level" + i + "-pressed");
         }
 
         GuessingCard(Obj("GuessingCard", root.transform));
