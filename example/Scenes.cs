@@ -123,7 +123,7 @@ public static class Scenes
                     "HighCard", "Pair", "TwoPair", "ThreeKind", "Straight", "Flush", "FullHouse", "FourOfTheKind", "StraightFlush")),
                 ("_music", Channel("Music", sound.transform, "KeyVolumeSaveMusic", "Wave", "Bird1", "Bird2")));
 
-            Add<Admob>(Obj("Admob"), ("m_NumberToShow", 2));
+            Add<Admob>(Obj("Admob"), ("m_NumberToShow", 1));
 
             GameObject iap = Obj("IAPManager");
             iap.SetActive(false);
@@ -216,7 +216,7 @@ public static class Scenes
         Infomation(Popup(ui, "InfomationPanel", ui.transform));
         Mission(Popup(ui, "MissionPanel", ui.transform));
         Spin(Popup(ui, "SpinPanel", ui.transform));
-        Add<SettingManager>(Popup(ui, "SettingPanel", ui.transform));
+        Add<SettingManager>(Popup(ui, "SettingPanel", ui.transform)).gameObject.AddComponent<TextMeshProUGUI>().text = "Settings";
         var freeChip = Add<FreeChipManager>(Popup(ui, "FreeChipPanel", ui.transform));
         TextPart(freeChip, "ShareFBPanel", freeChip.transform, "Share with friends");
         Shop(Popup(ui, "_panelShop", ui.transform));
@@ -292,7 +292,7 @@ public static class Scenes
 
     private static void Spin(GameObject panel)
     {
-        var spin = Add<SpinManager>(panel, ("parent", panel), ("time", 3), ("m_Speed", 3),
+        var spin = Add<SpinManager>(panel, ("parent", panel), ("time", 2), ("m_Speed", 5),
             ("animationCurves", new List<AnimationCurve> { AnimationCurve.Linear(0, 0, 1, 1) }),
             ("m_LightsOff", Enumerable.Range(1, 12).Select(i => Sprite("light-off")).ToList()),
             ("m_LightsOn", Enumerable.Range(1, 12).Select(i => Sprite("light-on")).ToList()));

@@ -31,7 +31,7 @@ public class GuessingCard : MonoBehaviour
 
         if (color == 0)
         {
-            if ((int)guessingInfo.Type == 0 || guessingInfo.Type == TypeGuessCard.CLUBS)
+            if (guessingInfo.Type == TypeGuessCard.SPADES || guessingInfo.Type == TypeGuessCard.CLUBS)
             {
                 Debug.Log("Win");
                 SetPrize(2);

@@ -13,6 +13,7 @@ public abstract class EngineTest : IDisposable
         Engine.PlayerPrefsPath = PrefsFile;
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "data", "Resources");
         Engine.HttpProxy = "http://127.0.0.1:9";
+        Debug.Quiet = true;
     }
 
     public virtual void Dispose()

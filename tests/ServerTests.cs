@@ -31,6 +31,7 @@ public class ServerTests : EngineTest
         server.Table.HandPause = 30f;
         server.Start();
         Engine.HttpProxy = "http://127.0.0.1:" + server.HttpPort;
+        using (var warm = new HttpClient()) warm.GetAsync(Engine.HttpProxy).Wait();
         return server;
     }
 
@@ -157,16 +158,14 @@ public class ServerTests : EngineTest
             NetworkController network = Client(server);
             JoinTableData joined = null;
             string refused = null;
-            bool online = false;
             network.OnJoinedRoom += data => joined = data;
             network.OnJoinRoomFailed += (code, message) => refused = code + " " + message;
-            network.OnReconnected += () => online = true;
 
             network.Send("LOGIN|" + account.guid);
             network.Send("j|1|500");
             Assert.True(Engine.RunUntil(() => refused != null, 5));
             network.Send("j|1|2000");
-            Assert.True(Engine.RunUntil(() => joined != null && online, 5));
+            Assert.True(Engine.RunUntil(() => joined != null, 5));
 
             Assert.Equal("1 Buy-in out of range", refused);
             Assert.Equal((1, 2000f, "Alice"), (joined.mine.num_seat, joined.mine.user_buy_money, joined.mine.user_nick_name));

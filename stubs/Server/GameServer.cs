@@ -92,7 +92,7 @@ namespace GameServerStub
     public class GameServer : IDisposable
     {
         public const long StartGold = 20000;
-        private static readonly long[] s_spinPrizes = { 100, 200, 500, 1000, 2000, 5000, 100, 200, 500, 1000, 2000, 10000 };
+        public static readonly long[] SpinPrizes = { 100, 200, 500, 1000, 2000, 5000, 100, 200, 500, 1000, 2000, 10000 };
 
         private readonly object _lock = new object();
         private readonly List<Account> _accounts = new List<Account>();
@@ -340,8 +340,8 @@ namespace GameServerStub
                 case EventNetwork.LUCKYSPIN:
                     if (account == null) return;
                     int cell = _random.Next(1, 13);
-                    account.Info.gold += s_spinPrizes[cell - 1];
-                    player.SendString(EventNetwork.SSPINWIN + "|" + cell + "|" + s_spinPrizes[cell - 1] + "|" + account.Info.gold);
+                    account.Info.gold += SpinPrizes[cell - 1];
+                    player.SendString(EventNetwork.SSPINWIN + "|" + cell + "|" + SpinPrizes[cell - 1] + "|" + account.Info.gold);
                     break;
             }
         }
