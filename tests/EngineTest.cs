@@ -9,6 +9,8 @@ public abstract class EngineTest : IDisposable
 
     protected EngineTest()
     {
+        // The test runner holds pool threads; socket and web callbacks get their own, as in the game.
+        System.Threading.ThreadPool.SetMinThreads(32, 32);
         Engine.Reset();
         Engine.PlayerPrefsPath = PrefsFile;
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "data", "Resources");

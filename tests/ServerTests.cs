@@ -25,7 +25,7 @@ public class ServerTests : EngineTest
     internal static GameServer StartServer()
     {
         var server = new GameServer(FreePort(), FreePort());
-        server.Table.DealPause = 0.3f;
+        server.Table.DealPause = 1f;
         server.Table.RobotPause = 0.1f;
         server.Table.JoinPause = 0.2f;
         server.Table.HandPause = 30f;
