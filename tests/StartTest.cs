@@ -1,6 +1,7 @@
 using System.IO;
 using GameServerStub;
 using UnityEngine;
+using Xunit;
 
 /// <summary>The server stand-in and the start in this process, driven by typed commands.</summary>
 public abstract class StartTest : EngineTest
@@ -38,6 +39,26 @@ public abstract class StartTest : EngineTest
     {
         ServerTests.Register(Server, name, nickName);
         return Run("wait 0.3", "type m_InputUserNameLogin " + name, "type m_InputPasswordLogin secret1", "call LoginManager.Login", "wait 1", "screen");
+    }
+
+    /// <summary>Lets the frames run until the screen shows the text.</summary>
+    protected string WaitForScreen(string text, float seconds = 15)
+    {
+        for (float waited = 0; waited < seconds; waited += 0.2f)
+        {
+            string screen = Screen();
+            if (screen.Contains(text)) return screen;
+            Run("wait 0.2");
+        }
+        Assert.Fail("the screen never showed " + text + ":\n" + Screen());
+        return null;
+    }
+
+    /// <summary>From the Map: the table, a buy-in of 2000, the robot sitting down.</summary>
+    protected string JoinTable(string buyIn = "20")
+    {
+        Run("scene Main", "wait 0.5", "slide slider " + buyIn, "click _playButtom");
+        return WaitForScreen("Player(Clone)/_nickName: Robot");
     }
 
     public override void Dispose()

@@ -49,7 +49,8 @@ namespace DG.Tweening
             if (ended)
             {
                 killed = true;
-                if (onComplete != null) onComplete();
+                try { onComplete?.Invoke(); }
+                catch (Exception e) { Engine.OnError(e); }
             }
             return ended;
         }

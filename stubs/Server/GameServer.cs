@@ -142,6 +142,7 @@ namespace GameServerStub
 
         public void Dispose()
         {
+            if (_stopped) return;
             _stopped = true;
             _listener?.Stop();
             lock (_lock)
