@@ -15,7 +15,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero { get { return new Vector2(0, 0); } }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
@@ -26,14 +25,12 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return a * d; }
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -74,7 +71,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Abs(float f) { return Math.Abs(f); }
 
@@ -157,12 +153,11 @@ namespace UnityEngine
 
         /// <summary>Not in the engine's API: what played, latest last.</summary>
         public readonly List<string> Played = new List<string>();
-        public bool isPlaying { get; private set; }
         public bool IsPaused { get; private set; }
 
-        public void Play() { Record(clip); isPlaying = true; }
+        public void Play() { Record(clip); }
         public void PlayOneShot(AudioClip oneShot) { Record(oneShot); }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
         public void Pause() { IsPaused = true; }
         public void UnPause() { IsPaused = false; }
 
@@ -178,7 +173,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) { _parameters[name] = value; }
-        public bool GetBool(string name) { return _parameters.TryGetValue(name, out object v) && (bool)v; }
     }
 
     [Serializable]
@@ -253,8 +247,6 @@ namespace UnityEngine
         }
 
         public static void SetFloat(string key, float value) { Write(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void Save() { }
     }
 
     public static class Resources

@@ -338,10 +338,9 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn { get; private set; }
+        private static bool IsLoggedIn;
 
-        public static void Init() { IsInitialized = true; }
+        public static void Init() { }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {

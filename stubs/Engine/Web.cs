@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
     internal static class Http
@@ -56,7 +55,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private volatile bool _done;
 
@@ -72,9 +71,7 @@ namespace UnityEngine
 
         public string error { get; private set; }
         public string text { get; private set; }
-        public bool isDone { get { return _done; } }
         public override bool keepWaiting { get { return !_done; } }
-        public void Dispose() { }
     }
 }
 
@@ -99,10 +96,9 @@ namespace UnityEngine.Networking
 
         public DownloadHandler downloadHandler { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
+        private long responseCode;
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get { return responseCode >= 400; } }
-        public bool isDone { get; private set; }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -127,7 +123,6 @@ namespace UnityEngine.Networking
                 downloadHandler.text = body;
                 isNetworkError = failure != null;
                 error = failure ?? (code >= 400 ? "HTTP/1.1 " + code + " " + (HttpStatusCode)code : null);
-                isDone = true;
                 operation.isDone = true;
             });
             return operation;
