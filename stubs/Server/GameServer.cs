@@ -11,6 +11,7 @@ using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace GameServerStub
@@ -138,6 +139,14 @@ namespace GameServerStub
             }) { IsBackground = true };
             _ticker.Start();
             Console.WriteLine("server: http on 127.0.0.1:" + HttpPort + ", tcp on 127.0.0.1:" + TcpPort);
+        }
+
+        /// <summary>Serves until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+        public void Run()
+        {
+            Start();
+            _web.WaitForShutdownAsync().Wait();
+            Dispose();
         }
 
         public void Dispose()
@@ -311,6 +320,7 @@ namespace GameServerStub
                     player.UserGuid = null;
                     break;
                 case EventNetwork.JOIN_TABLE:
+                    if (account != null) player.UserNickName = account.Info.nickName;
                     Table.Join(player, account, Number(msg, 2));
                     break;
                 case EventNetwork.MINE_LEAVE:

@@ -1,6 +1,5 @@
 // The game server stand-in's start: dotnet run --project stubs/Server -- [httpPort] [tcpPort]
 using System;
-using System.Threading;
 
 namespace GameServerStub
 {
@@ -11,9 +10,7 @@ namespace GameServerStub
             int httpPort = args.Length > 0 ? int.Parse(args[0]) : 8080;
             int tcpPort = args.Length > 1 ? int.Parse(args[1]) : 8888;
             UnityEngine.Debug.Quiet = true;
-            var server = new GameServer(httpPort, tcpPort);
-            server.Start();
-            Thread.Sleep(Timeout.Infinite);
+            new GameServer(httpPort, tcpPort).Run();
         }
     }
 }
