@@ -63,6 +63,7 @@ public static class MainScene
     {
         var chair = new ChairData();
         Transform group = Obj(name, parent).transform;
+        Add<Chair>(group.gameObject, ("index", index));
         float angle = index * 45f * (float)System.Math.PI / 180f;
         var at = new Vector3(3f * (float)System.Math.Sin(angle), -2f * (float)System.Math.Cos(angle), 0);
         foreach (string field in new[] { "_posChain", "_posCard", "_posDealer", "_posCoin", "_posPlayer", "_posWiner" })

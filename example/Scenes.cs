@@ -286,7 +286,8 @@ public static class Scenes
         var mission = Add<MissionPopupManager>(panel);
         Part<Button>(mission, "btnMission", panel.transform);
         Part<Button>(mission, "btnAchievement", panel.transform);
-        TextPart(mission, "missionPanel", panel.transform, "Play 10 hands");
+        GameObject missions = TextPart(mission, "missionPanel", panel.transform, "Play 10 hands");
+        Add<SliderCustom>(Obj("Progress", missions.transform), ("value", 3f), ("maxValue", 10f));
         TextPart(mission, "achievementPanel", panel.transform, "Win a pot");
     }
 
