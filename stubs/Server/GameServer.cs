@@ -286,7 +286,7 @@ namespace GameServerStub
         private void SendToClient(string clientIp, string message)
         {
             Connection c;
-            lock (_connections) _connections.TryGetValue(clientIp ?? string.Empty, out c);
+            lock (_lock) _connections.TryGetValue(clientIp ?? string.Empty, out c);
             c?.Send(message);
         }
 
