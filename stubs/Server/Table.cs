@@ -107,6 +107,16 @@ namespace GameServerStub
             return EventNetwork.PLAYER_JOIN_TABLE + "|" + seat.Player.UserStation + "|" + (int)seat.Stack + "|" + seat.Player.UserNickName + "|" + seat.Player.UserAvaterId;
         }
 
+        private static string SatDown(Seat seat)
+        {
+            return EventNetwork.SSITDOWN + "|" + seat.Player.UserStation + "|" + N(seat.Stack) + "|" + seat.Player.UserNickName + "|" + seat.Player.UserAvaterId;
+        }
+
+        private static string OutOfChips(Seat seat)
+        {
+            return EventNetwork.SHYOUP + "|1|" + seat.Player.UserStation + "|" + (seat.Account != null ? seat.Account.Info.gold : 0);
+        }
+
         private void AddRobot()
         {
             int free = Enumerable.Range(1, SeatCount).FirstOrDefault(i => _seats[i] == null);
@@ -153,12 +163,12 @@ namespace GameServerStub
             if (seat == null || seat.Stack > 0 || (_playing && seat.InHand)) return;
             if (account == null || buyIn < MinBuy || buyIn > MaxBuy || buyIn > account.Info.gold)
             {
-                player.SendString(EventNetwork.SHYOUP + "|1|" + player.UserStation + "|" + (account != null ? account.Info.gold : 0));
+                player.SendString(OutOfChips(seat));
                 return;
             }
             account.Info.gold -= (long)buyIn;
             seat.Stack = buyIn;
-            Broadcast(EventNetwork.SSITDOWN + "|" + player.UserStation + "|" + N(buyIn) + "|" + player.UserNickName + "|" + player.UserAvaterId);
+            Broadcast(SatDown(seat));
             MaybeStart();
         }
 
@@ -335,9 +345,9 @@ namespace GameServerStub
                 if (s.Player.IsRobot == 1)
                 {
                     s.Stack = RobotBuyIn;
-                    Broadcast(EventNetwork.SSITDOWN + "|" + s.Player.UserStation + "|" + RobotBuyIn + "|" + s.Player.UserNickName + "|" + s.Player.UserAvaterId);
+                    Broadcast(SatDown(s));
                 }
-                else Broadcast(EventNetwork.SHYOUP + "|1|" + s.Player.UserStation + "|" + (s.Account != null ? s.Account.Info.gold : 0));
+                else Broadcast(OutOfChips(s));
             }
             _deadMoney = 0;
             Schedule(HandPause, StartHand);
