@@ -124,11 +124,15 @@ public class GameStart
         }
     }
 
-    private static string PathOf(GameObject target) { return All().First(e => e.go == target).path; }
+    /// <summary>The objects whose path is the name or ends with it.</summary>
+    private static List<(string path, GameObject go)> Matches(string name)
+    {
+        return All().Where(e => e.path == name || e.path.EndsWith("/" + name)).ToList();
+    }
 
     private GameObject Find(string name)
     {
-        var matches = All().Where(e => e.path == name || e.path.EndsWith("/" + name)).ToList();
+        var matches = Matches(name);
         if (matches.Count > 1 && matches.Count(e => e.go.activeInHierarchy) == 1) matches = matches.Where(e => e.go.activeInHierarchy).ToList();
         if (matches.Count == 1) return matches[0].go;
         if (matches.Count == 0) _out.WriteLine("no object: " + name);
@@ -151,7 +155,7 @@ public class GameStart
     {
         string[] parts = rest.Split(' ', 2);
         string text = parts.Length > 1 ? parts[1] : string.Empty;
-        if (All().Any(e => e.path == parts[0] || e.path.EndsWith("/" + parts[0])))
+        if (Matches(parts[0]).Count > 0)
         {
             TMP_InputField field = Object<TMP_InputField>(parts[0]);
             if (field != null) field.text = text;
@@ -162,7 +166,7 @@ public class GameStart
 
     private void Click(string name)
     {
-        if (!All().Any(e => e.path == name || e.path.EndsWith("/" + name)) && GUILayout.Drawn.Any(c => c.Kind == "button" && c.Label == name))
+        if (Matches(name).Count == 0 && GUILayout.Drawn.Any(c => c.Kind == "button" && c.Label == name))
         {
             GUILayout.Click(name);
             Frame();
