@@ -7,8 +7,6 @@ using Xunit;
 
 public class MapTests : StartTest
 {
-    private long ServerGold { get { return Server.FindByGuid(ApiManager.Instance.Player.userGuid).Info.gold; } }
-
     [Fact]
     public void TheMapShowsThePlayerAndRepeatsWavesAndBirds()
     {

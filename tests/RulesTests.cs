@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,13 +7,7 @@ public class RulesTests
 {
     internal static Card[] Cards(string ids)
     {
-        return ids.Split(' ').Select(id =>
-        {
-            var card = ScriptableObject.CreateInstance<Card>();
-            card.index = "A23456789TJQK".IndexOf(id[0]) + 1;
-            card.typeCard = (TypeCard)"shdc".IndexOf(id[1]);
-            return card;
-        }).ToArray();
+        return ids.Split(' ').Select(GameServerStub.Table.ToCard).ToArray();
     }
 
     [Theory]

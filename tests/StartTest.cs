@@ -44,15 +44,20 @@ public abstract class StartTest : EngineTest
     /// <summary>Lets the frames run until the screen shows the text.</summary>
     protected string WaitForScreen(string text, float seconds = 15)
     {
-        for (float waited = 0; waited < seconds; waited += 0.2f)
-        {
-            string screen = Screen();
-            if (screen.Contains(text)) return screen;
-            Run("wait 0.2");
-        }
-        Assert.Fail("the screen never showed " + text + ":\n" + Screen());
-        return null;
+        string screen = Poll(s => s.Contains(text), seconds);
+        if (!screen.Contains(text)) Assert.Fail("the screen never showed " + text + ":\n" + screen);
+        return screen;
     }
+
+    /// <summary>Lets the frames run until the screen meets the condition or the time runs out; the last screen.</summary>
+    protected string Poll(System.Func<string, bool> done, float seconds)
+    {
+        string screen = Screen();
+        for (float waited = 0; waited < seconds && !done(screen); waited += 0.2f) screen = Run("wait 0.2", "screen");
+        return screen;
+    }
+
+    protected long ServerGold { get { return Server.FindByGuid(ApiManager.Instance.Player.userGuid).Info.gold; } }
 
     /// <summary>From the Map: the table, a buy-in of 2000, the robot sitting down.</summary>
     protected string JoinTable(string buyIn = "20")

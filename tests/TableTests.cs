@@ -21,13 +21,7 @@ public class TableTests : StartTest
     /// <summary>Waits for the local player's turn or the showdown, and returns the screen.</summary>
     private string TurnOrShowdown()
     {
-        for (float waited = 0; waited < 25; waited += 0.2f)
-        {
-            string screen = Screen();
-            if (screen.Contains("_RootButtonAction/_foldButton") || screen.Contains("_textWin: WINER")) return screen;
-            Run("wait 0.2");
-        }
-        return Screen();
+        return Poll(s => s.Contains("_RootButtonAction/_foldButton") || s.Contains("_textWin: WINER"), 25);
     }
 
     /// <summary>Plays on with check or call, and the given first move, to the showdown.</summary>
@@ -42,7 +36,7 @@ public class TableTests : StartTest
 
     private void NextHand()
     {
-        for (int i = 0; i < 100 && Screen().Contains("WINER"); i++) Run("wait 0.2");
+        Poll(s => !s.Contains("WINER"), 20);
     }
 
     [Fact]
@@ -205,8 +199,7 @@ public class TableTests : StartTest
         for (int i = 0; i < 50 && !received.Contains("l"); i++) Thread.Sleep(50);
         Run("wait 0.2");
         string screen = WaitForScreen("Player(Clone)/_nickName: Robot");
-        for (int i = 0; i < 30 && screen.Contains("Bob"); i++) screen = Run("wait 0.2", "screen");
-        Assert.DoesNotContain("Bob", screen);
+        Assert.DoesNotContain("Bob", Poll(s => !s.Contains("Bob"), 6));
         other.Close();
     }
 
@@ -216,7 +209,7 @@ public class TableTests : StartTest
         LogInToMap();
         JoinTable();
         string screen = Run("click _backButton", "wait 0.5", "screen");
-        Assert.Contains("Map/UIManager/Hud/_textCoin: " + CurrencyHelper.Convert(Server.FindByGuid(ApiManager.Instance.Player.userGuid).Info.gold, 1e+09f, ',', "$"), screen);
+        Assert.Contains("Map/UIManager/Hud/_textCoin: " + CurrencyHelper.Convert(ServerGold, 1e+09f, ',', "$"), screen);
         Assert.True(ApiManager.Instance.Player.gold >= 19900);
     }
 
