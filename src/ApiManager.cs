@@ -407,6 +407,7 @@ public class ApiManager : Singleton<ApiManager>
 
 
                 PlayerInfomation information = JsonUtility.FromJson<PlayerInfomation>(data);
+                Player = information;
                 registerResult(information.errorCode == 0, information.statusErrorCode);
             }
         }

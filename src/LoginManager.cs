@@ -346,13 +346,14 @@ public class LoginManager : MonoBehaviour
             Debug.Log(result);
             m_RegisterPanel.SetActive(false);
             m_PickCharacterPanel.SetActive(true);
+            NetworkController.Instance.Send("LOGIN|" + ApiManager.Instance.Player.userGuid);
             ApiManager.Instance.UseAutoLogin = true;
 
             switch (ApiManager.Instance.UseTypeLoginSave)
             {
                 case TypeLogin.Normal:
-                    ApiManager.Instance.UseNameSave = m_InputUserNameLogin.text;
-                    ApiManager.Instance.UsePassWordSave = m_InputPasswordLogin.text;
+                    ApiManager.Instance.UseNameSave = m_InputUsernameRegister.text;
+                    ApiManager.Instance.UsePassWordSave = m_InputPasswordRegister.text;
                     break;
                 case TypeLogin.Facebook:
                     break;

@@ -4,7 +4,7 @@ using Xunit;
 public class LoginTests : StartTest
 {
     [Fact]
-    public void RegisterWarnsOnMistakesAndOpensThePickCharacterPanel()
+    public void RegisterWarnsOnMistakesThenPicksACharacterAndPlaysAsTheNewAccount()
     {
         Run("wait 0.3", "call LoginManager.SignUp", "type m_InputUsernameRegister bob", "call LoginManager.Register");
         Assert.Contains("m_WarningRegisterText: Username must be between 6 and 14 characters.", Screen());
@@ -19,6 +19,14 @@ public class LoginTests : StartTest
         string screen = Screen();
         Assert.Contains("m_PickCharacterPanel/m_InputNickName: [input]", screen);
         Assert.DoesNotContain("m_RegisterPanel", screen);
+
+        Run("type m_InputNickName Bobby", "call LoginManager.PickCharacter", "wait 1");
+        Assert.Contains("Map/UIManager/Hud/_textUserName: Bobby", Screen());
+        Run("call UIManager.Spin", "wait 0.1", "call SpinManager.Spin", "wait 2.6");
+        Assert.DoesNotContain("Hud/_textCoin: $20,000", Screen());
+
+        Restart();
+        Assert.Contains("Map/UIManager/Hud/_textUserName: Bobby", Run("wait 1.5", "screen"));
     }
 
     [Fact]

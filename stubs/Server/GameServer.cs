@@ -197,8 +197,7 @@ namespace GameServerStub
                 if (string.IsNullOrEmpty(f["userName"])) return Error(4, "The user name is empty");
                 if (FindByName(f["userName"]) != null) return Error(3, "The user name is already taken");
                 if (f["passwordMD5"] != f["passwordMD5Check"]) return Error(5, "The passwords do not match");
-                Create(f["userName"], f["passwordMD5"], f["nickName"]);
-                return Error(0, "Registered");
+                return Reply(Create(f["userName"], f["passwordMD5"], f["nickName"]).Info);
             });
             Post(app, "/updateinfo", f =>
             {
