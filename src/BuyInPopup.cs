@@ -42,6 +42,7 @@ public class BuyInPopup : MonoBehaviour
         txtMaxBuyIn.text = CurrencyHelper.Convert(maxBuyIn);
 
         float num = slider.value * offset;
+        _buyIn = num;
         txtPrize.text = CurrencyHelper.Convert(num);
     }
 

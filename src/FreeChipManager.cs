@@ -63,5 +63,10 @@ public class FreeChipManager : MonoBehaviour
         {
             Singleton<NetworkController>.Instance.OnBalanceAdded -= OnUserBanlanceAdded;
         }
+
+        if (Singleton<Admob>.Instance)
+        {
+            Singleton<Admob>.Instance.viewRewardResult -= RewardedAdsResult;
+        }
     }
 }

@@ -126,7 +126,7 @@ public class GameController : MonoBehaviour
         player.SetTextCall(DoWhat.None, string.Empty);
 
         PlayerInfomation logginPlayer = ApiManager.Instance.Player;
-        if (logginPlayer != null)
+        if (logginPlayer != null && player == _minePlayer)
         {
             // The buy-in is taken from the locally cached gold so the shown balance matches before
             // the server next reports it.

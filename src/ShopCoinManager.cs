@@ -134,6 +134,12 @@ public class ShopCoinManager : MonoBehaviour
         {
             Singleton<NetworkController>.Instance.OnBalanceAdded -= OnUserBanlanceAdded;
         }
+
+        if (Singleton<IAPManager>.Instance)
+        {
+            Singleton<IAPManager>.Instance.OnPurchaseSuccessed -= OnPurchaseSuccess;
+            Singleton<IAPManager>.Instance.OnPurchaseFailed -= OnPurchaseFailed;
+        }
     }
 
 }

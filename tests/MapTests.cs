@@ -75,14 +75,18 @@ public class MapTests : StartTest
     }
 
     [Fact]
-    public void FreeChipsRewardAWatchedVideoAndShareHidesItsPanel()
+    public void FreeChipsRewardEachWatchedVideoOnceAndShareHidesItsPanel()
     {
         LogInToMap();
         string screen = Run("call UIManager.FreeChip", "wait 0.1", "call FreeChipManager.WatchVideo", "wait 0.5", "call FreeChipManager.Share", "screen");
         Assert.Contains("Hud/_textCoin: $22,500", screen);
-        Assert.Equal(22500, ServerGold);
         Assert.DoesNotContain("ShareFBPanel", screen);
         Assert.DoesNotContain("FreeChipPanel", Run("call FreeChipManager.Close", "screen"));
+
+        Run("scene Main", "wait 0.3", "scene Map", "wait 0.5");
+        screen = Run("call UIManager.FreeChip", "wait 0.1", "call FreeChipManager.WatchVideo", "wait 0.5", "screen");
+        Assert.Contains("Hud/_textCoin: $25,000", screen);
+        Assert.Equal(25000, ServerGold);
     }
 
     [Fact]
@@ -97,6 +101,7 @@ public class MapTests : StartTest
         Assert.Contains("_textNotify: Your purchase has failed. Please try again!", Run("click CoinPack(Clone)/_buyButton", "screen"));
         Assert.Equal(20000, ServerGold);
 
+        Run("scene Main", "wait 0.3", "scene Map", "wait 0.5", "click _shopButton", "wait 0.2");
         UnityPurchasing.Paid = true;
         try { Run("click CoinPack(Clone)/_buyButton", "wait 0.5"); }
         finally { UnityPurchasing.Paid = false; }

@@ -43,23 +43,30 @@ public class TableTests : StartTest
     public void BuyingInSeatsThePlayerBesideTheRobot()
     {
         LogInToMap();
-        string screen = JoinTable();
+        Assert.Contains("BuyInPopup/_root/txtPrize: $1K", Run("scene Main", "wait 0.5", "screen"));
+        Run("click _playButtom");
+        string screen = WaitForScreen("Player(Clone)/_nickName: Robot");
 
         Assert.Contains("MainPlayer(Clone)/_nickName: Alice", screen);
-        Assert.Contains("MainPlayer(Clone)/_coin: $2K", screen);
-        Assert.Contains("PanelGameHud/_textBalance: $18,000", screen);
+        Assert.Contains("MainPlayer(Clone)/_coin: $1K", screen);
+        Assert.Contains("PanelGameHud/_textBalance: $19,000", screen);
         Assert.DoesNotContain("BuyInPopup/_root", screen);
+
+        int robot = All<PlayerHandler>().Single(p => p.name.StartsWith("Player(Clone)")).NumSeat;
+        Server.Table.Broadcast(EventNetwork.SSITDOWN + "|" + robot + "|2000|Robot|0");
+        Assert.Contains("PanelGameHud/_textBalance: $19,000", Run("wait 0.5", "screen"));
     }
 
     [Fact]
     public void ARefusedJoinShowsTheErrorWithExitAndTryAgain()
     {
         LogInToMap();
+        Server.FindByGuid(ApiManager.Instance.Player.userGuid).Info.gold = 500;
         string screen = Run("scene Main", "wait 0.5", "click _playButtom", "wait 0.5", "screen");
 
-        Assert.Contains("PanelConnect/_error/_textError: The buy-in must be between $1,000 and $5,000", screen);
+        Assert.Contains("PanelConnect/_error/_textError: You do not have enough gold for this buy-in", screen);
         Assert.Contains("PanelConnect/_error/_tryAgainButton: [button]", screen);
-        Assert.Contains("Map/UIManager/Hud/_textCoin: $20,000", Run("click _exitButton", "wait 0.3", "screen"));
+        Assert.Contains("Map/UIManager/Hud/_textUserName: Alice", Run("click _exitButton", "wait 0.3", "screen"));
     }
 
     [Fact]
