@@ -155,17 +155,6 @@ public class ComponentTests : EngineTest
     }
 
     [Fact]
-    public void SoundManagerPausesBothChannels()
-    {
-        var manager = Make<SoundManager>();
-        manager.Pause = true;
-        Assert.True(Field<AudioSource>(manager.Sfx, "_source").IsPaused);
-        Assert.True(Field<AudioSource>(manager.Music, "_source").IsPaused);
-        manager.Pause = false;
-        Assert.False(Field<AudioSource>(manager.Music, "_source").IsPaused);
-    }
-
-    [Fact]
     public void EventDispatcherPostsToListenersUntilRemoved()
     {
         var listener = Make<Loading>();

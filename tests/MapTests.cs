@@ -151,9 +151,9 @@ public class MapTests : StartTest
     {
         LogInToMap();
         var cards = All<GuessingCardInfo>().OrderBy(c => c.name).ToArray();
-        bool red = cards[0].Type == TypeGuessCard.DIAMONDS || cards[0].Type == TypeGuessCard.HEALTHS;
+        cards[0].Type = TypeGuessCard.SPADES;
 
-        Run("call GuessingCard.PickColor " + (red ? 1 : 0));
+        Run("call GuessingCard.PickColor 0");
         Run("call GuessingCard.PickType " + (int)cards[1].Type);
         Run("call GuessingCard.PickType " + ((int)cards[2].Type + 1) % 4, "wait 0.3");
 

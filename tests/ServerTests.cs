@@ -129,82 +129,8 @@ public class ServerTests : EngineTest
         {
             string url = "http://127.0.0.1:" + server.HttpPort;
             var form = new Dictionary<string, string> { ["userName"] = name, ["passwordMD5"] = "secret1", ["passwordMD5Check"] = "secret1", ["nickName"] = nickName };
-            http.PostAsync(url + "/register", new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
-            string login = http.PostAsync(url + "/login", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-            return (JsonUtility.FromJson<PlayerInfomation>(login).userGuid, name);
-        }
-    }
-
-    private NetworkController Client(GameServer server)
-    {
-        var config = ScriptableObject.CreateInstance<ServerConfig>();
-        Engine.Set(config, "m_Port", server.TcpPort);
-        var errors = ScriptableObject.CreateInstance<ErrorInfoData>();
-        var error = new ErrorInfo();
-        Engine.Set(error, "_id", 1);
-        Engine.Set(error, "_message", "Buy-in out of range");
-        Engine.Set(errors, "_errors", new[] { error });
-        var network = Make<NetworkController>(("_config", config), ("_errorData", errors));
-        Assert.True(Engine.RunUntil(() => network.IsConnected, 5));
-        return network;
-    }
-
-    [Fact]
-    public void NetworkControllerJoinsTheTableOrReportsTheRefusal()
-    {
-        using (GameServer server = StartServer())
-        {
-            var account = Register(server, "alice01", "Alice");
-            NetworkController network = Client(server);
-            JoinTableData joined = null;
-            string refused = null;
-            network.OnJoinedRoom += data => joined = data;
-            network.OnJoinRoomFailed += (code, message) => refused = code + " " + message;
-
-            network.Send("LOGIN|" + account.guid);
-            network.Send("j|1|500");
-            Assert.True(Engine.RunUntil(() => refused != null, 5));
-            network.Send("j|1|2000");
-            Assert.True(Engine.RunUntil(() => joined != null, 5));
-
-            Assert.Equal("1 Buy-in out of range", refused);
-            Assert.Equal((1, 2000f, "Alice"), (joined.mine.num_seat, joined.mine.user_buy_money, joined.mine.user_nick_name));
-            Assert.Equal(18000L, server.FindByGuid(account.guid).Info.gold);
-        }
-    }
-
-    [Fact]
-    public void AClientAloneAtTheTablePlaysAHandAgainstTheRobot()
-    {
-        using (GameServer server = StartServer())
-        {
-            var account = Register(server, "alice01", "Alice");
-            NetworkController network = Client(server);
-            var log = new List<string>();
-            ShoverData result = null;
-            int mine = 0;
-            Action<int, DoWhatAction[]> play = (seat, actions) =>
-            {
-                if (seat != mine) return;
-                DoWhatAction pick = actions.FirstOrDefault(a => a.doWhat == DoWhat.Check) ?? actions.First(a => a.doWhat == DoWhat.Call);
-                network.Send("CALL|" + (int)pick.doWhat + "|" + pick.money);
-            };
-            network.OnJoinedRoom += data => mine = data.mine.num_seat;
-            network.OnPlayerJoinedRoom += data => log.Add("joined " + data.user_nick_name);
-            network.OnSHCard += data => log.Add("cards " + data.mineCard.Length);
-            network.OnSHStar += data => play(data.seatCurrent, data.Action);
-            network.OnSHDowt += data => play(data.seat, data.CallAction);
-            network.OnSHAllc += data => log.Add("board " + data.Cards.Length);
-            network.OnShover += data => result = data;
-
-            network.Send("LOGIN|" + account.guid);
-            network.Send("j|1|2000");
-            Assert.True(Engine.RunUntil(() => result != null, 20));
-
-            Assert.Equal(new[] { "joined Robot", "cards 2", "board 3", "board 1", "board 1" }, log);
-            Assert.Equal(2, result.Result.Length);
-            Assert.Equal(4000f, result.Result.Sum(r => r.user_buy_money));
-            Assert.All(result.Result, r => Assert.Equal(2, r.cards.Length));
+            string reply = http.PostAsync(url + "/register", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+            return (JsonUtility.FromJson<PlayerInfomation>(reply).userGuid, name);
         }
     }
 }

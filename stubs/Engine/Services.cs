@@ -11,18 +11,15 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public enum AdPosition { Bottom }
 
     public class AdSize
     {
-        private readonly string _name;
-        private AdSize(string name) { _name = name; }
-        public static readonly AdSize Banner = new AdSize("Banner");
-        public static readonly AdSize IABBanner = new AdSize("IABBanner");
-        public static readonly AdSize Leaderboard = new AdSize("Leaderboard");
-        public static readonly AdSize MediumRectangle = new AdSize("MediumRectangle");
-        public static readonly AdSize SmartBanner = new AdSize("SmartBanner");
-        public override string ToString() { return _name; }
+        public static readonly AdSize Banner = new AdSize();
+        public static readonly AdSize IABBanner = new AdSize();
+        public static readonly AdSize Leaderboard = new AdSize();
+        public static readonly AdSize MediumRectangle = new AdSize();
+        public static readonly AdSize SmartBanner = new AdSize();
     }
 
     public class AdRequest
@@ -71,7 +68,6 @@ namespace GoogleMobileAds.Api
         private bool _loaded;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
 
         /// <summary>Not in the library's API: how many interstitials have been shown.</summary>
@@ -94,7 +90,6 @@ namespace GoogleMobileAds.Api
             _loaded = false;
             Shown++;
             Debug.Log("[ads] interstitial shown " + _id);
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -145,9 +140,9 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { PurchasingUnavailable }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum AppStore { NotSpecified, GooglePlay, AmazonAppStore, CloudMoolah, SamsungApps, XiaomiMiPay, MacAppStore, AppleAppStore, WinRT, fake }
+    public enum AppStore { NotSpecified, CloudMoolah, SamsungApps }
     public enum RestoreTransactionIDState { NoTransactionRestored, RestoreSucceed, RestoreFailed, NotKnown }
 
     public static class AppleAppStore { public const string Name = "AppleAppStore"; }
@@ -166,7 +161,6 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public string storeSpecificId { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -237,7 +231,7 @@ namespace UnityEngine.Purchasing
             string specific = id;
             foreach (var pair in storeIDs)
                 if (pair.Key == GooglePlay.Name && !string.IsNullOrEmpty(pair.Value)) specific = pair.Value;
-            definitions.Add(new ProductDefinition { id = id, storeSpecificId = specific, type = type });
+            definitions.Add(new ProductDefinition { id = id, storeSpecificId = specific });
             return this;
         }
     }
@@ -306,12 +300,11 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public class AccessToken
     {
         public string TokenString { get; internal set; }
-        public string UserId { get; internal set; }
     }
 
     public interface IResult
@@ -319,7 +312,6 @@ namespace Facebook.Unity
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
         string RawResult { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
@@ -331,7 +323,6 @@ namespace Facebook.Unity
         public string Error { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
         public string RawResult { get; set; } = string.Empty;
-        public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
         public Texture2D Texture { get; set; }
     }
@@ -346,7 +337,7 @@ namespace Facebook.Unity
         {
             IsLoggedIn = true;
             string user = Engine.LocalUserId;
-            var result = new Result { AccessToken = new AccessToken { TokenString = "token-" + user, UserId = user } };
+            var result = new Result { AccessToken = new AccessToken { TokenString = "token-" + user } };
             result.ResultDictionary["user_id"] = user;
             result.RawResult = "{\"user_id\":\"" + user + "\"}";
             callback?.Invoke(result);
@@ -375,7 +366,7 @@ namespace Facebook.Unity
             /// <summary>Payments are not available here: every one is answered unpaid.</summary>
             public static void Pay(string product, string action = "purchaseitem", int quantity = 1, int? quantityMin = null, int? quantityMax = null, string requestId = null, string pricepointId = null, string testCurrency = null, FacebookDelegate<IPayResult> callback = null)
             {
-                var result = new Result { Error = "Payment not completed: unpaid", Cancelled = true, RawResult = "{\"product\":\"" + product + "\",\"quantity\":" + quantity + ",\"status\":\"unpaid\"}" };
+                var result = new Result { Error = "Payment not completed: unpaid", RawResult = "{\"product\":\"" + product + "\",\"quantity\":" + quantity + ",\"status\":\"unpaid\"}" };
                 callback?.Invoke(result);
             }
         }

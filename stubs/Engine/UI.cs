@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent
     {
@@ -28,13 +27,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg0); }
     }
 
-    public class UnityEvent<T0, T1>
-    {
-        private readonly List<UnityAction<T0, T1>> _listeners = new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { _listeners.Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in _listeners.ToArray()) a(arg0, arg1); }
-    }
+    public class UnityEvent<T0, T1> { }
 }
 
 namespace UnityEngine.EventSystems

@@ -201,7 +201,7 @@ namespace GameServerStub
             });
             Post(app, "/updateinfo", f =>
             {
-                Account a = _accounts.Find(x => x.Info.userGuid == f["userGuidID"]);
+                Account a = FindByGuid(f["userGuidID"]);
                 if (a == null) return Error(2, "The user does not exist");
                 a.Info.nickName = f["nickName"];
                 a.Info.gender = f["gender"] == "True";
@@ -303,11 +303,11 @@ namespace GameServerStub
 
         private void Handle(Player player, string[] msg)
         {
-            Account account = player.UserGuid == null ? null : _accounts.Find(a => a.Info.userGuid == player.UserGuid);
+            Account account = FindByGuid(player.UserGuid);
             switch (msg[0])
             {
                 case "LOGIN":
-                    account = _accounts.Find(a => a.Info.userGuid == Field(msg, 1));
+                    account = FindByGuid(Field(msg, 1));
                     if (account == null) return;
                     player.UserGuid = account.Info.userGuid;
                     player.UserName = account.Info.userName;

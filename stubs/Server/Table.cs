@@ -41,8 +41,6 @@ namespace GameServerStub
 
         public Table(GameServer server) { _server = server; }
 
-        public bool Playing { get { return _playing; } }
-
         private IEnumerable<Seat> Taken { get { return _seats.Where(s => s != null); } }
         private float Pot { get { return Taken.Sum(s => s.Put) + _deadMoney; } }
         private static string N(float value) { return value.ToString(CultureInfo.InvariantCulture); }
