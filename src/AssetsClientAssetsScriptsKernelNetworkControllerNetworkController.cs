@@ -136,6 +136,7 @@ public class NetworkController : Singleton<NetworkController>
         {
             action(true);
         }
+        www.Dispose();
         _isCheckInternetConnection = false;
     }
 
@@ -167,11 +168,12 @@ public class NetworkController : Singleton<NetworkController>
 
     private void Update()
     {
-        // Drains everything queued since the last frame. _queue is a plain Queue that the socket
-        // thread also writes, with no lock.
+        // Drains everything queued since the last frame. The socket thread also writes _queue, so
+        // both sides take its lock.
         while (_queue.Count > 0)
         {
-            var data = _queue.Dequeue();
+            string[] data;
+            lock (_queue) data = _queue.Dequeue();
             ProcessMessageCome(data);
         }
 
@@ -192,9 +194,9 @@ public class NetworkController : Singleton<NetworkController>
             Debug.Log("returnMessage: " + returnMessage);
 
             var strParse =  returnMessage;
-            // Messages with only a command and no fields are dropped, including SHOLDEMSTART on
-            // its own.
-            if(strParse.Length <= 1)
+            // Messages with only a command and no fields are dropped, except SHOLDEMSTART, which
+            // reads none.
+            if(strParse.Length <= 1 && strParse[0] != "SHOLDEMSTART")
             {
                 return;
             }
@@ -230,9 +232,7 @@ public class NetworkController : Singleton<NetworkController>
                 {
                     var data = new PlayerData();
                     data.num_seat = int.Parse(strParse[1]);
-                    // Buy money goes through int.Parse, so a fractional value throws and stops
-                    // this Update.
-                    data.user_buy_money = int.Parse(strParse[2]);
+                    data.user_buy_money = float.Parse(strParse[2]);
                     data.user_nick_name = strParse[3];
                     data.user_avatar_id = strParse[4];
                     
@@ -379,7 +379,7 @@ public class NetworkController : Singleton<NetworkController>
         // single-field messages.
         if (returnMessage != null && returnMessage.Length > 0)
         {
-            _queue.Enqueue(returnMessage);
+            lock (_queue) _queue.Enqueue(returnMessage);
         }
     }
 

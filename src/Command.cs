@@ -87,6 +87,7 @@ using UnityEngine;
 
         private void onConnectHandle(bool result)
         {
+            this.IsConnected = result;
             if (OnConnected != null)
                 OnConnected(result);
             if (result)
@@ -107,6 +108,7 @@ using UnityEngine;
         private void OnGetPackageTimerEvent(object source, System.Timers.ElapsedEventArgs e)
         {
             _getPackageTimer.Stop();
+            _isGetPackage = false;
         }
 
         private void OnTimerEvent(object source, System.Timers.ElapsedEventArgs e)
@@ -153,8 +155,9 @@ using UnityEngine;
             try
             {
                 string text = Rstring.Substring(0, 1);
-                Rstring.Substring(1);
-                string[] array = Rstring.Split('|');
+                // A resend request or a ping carries its number after its type letter; any other
+                // message keeps its name in field 0.
+                string[] array = (text == "H" || text == "P" ? Rstring.Substring(1) : Rstring).Split('|');
                 if (text == "H")
                 {
                     lock (_sendList)
@@ -271,7 +274,8 @@ using UnityEngine;
                             ClientIsHead = false;
                             if (ClientHeadLength <= 0)
                             {
-                                onLogHandle("ClientHead Length is Error" + ClientHeadLength.ToString());
+                                if (onLogHandle != null)
+                                    onLogHandle("ClientHead Length is Error" + ClientHeadLength.ToString());
                                 ClientIsHead = true;
                                 break;
                             }
@@ -323,8 +327,8 @@ using UnityEngine;
                             {
                                 _sendList.RemoveAt(0);
                             }
+                            sendStr = _baotou.ToString() + ":" + sendStr;
                         }
-                        sendStr = _baotou.ToString() + ":" + sendStr;
                         if (!isP)
                             Debug.Log("S>>>>> " + sendStr);
                     }

@@ -60,9 +60,7 @@ public class JoinTableData
                 {
                     var data = new PlayerData();
                     data.num_seat = int.Parse(player[0]);
-                    // Buy money is parsed as an int here although the field is a float, so a value
-                    // like "12.5" throws.
-                    data.user_buy_money = int.Parse(player[1]);
+                    data.user_buy_money = float.Parse(player[1]);
                     data.user_nick_name = player[2];
                     data.user_avatar_id = player[3];
                     data.get_station_card = player[4];

@@ -55,12 +55,12 @@ using UnityEngine;
             try
             {
                 Socket s2 = s.EndAccept(ar);
+                s.BeginAccept(new AsyncCallback(callback), null);
+
                 if(SocketAccepted != null)
                 {
                     SocketAccepted(s2);
                 }
-
-                s.BeginAccept(new AsyncCallback(callback), null);
             }
             catch (Exception e)
             {

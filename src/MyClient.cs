@@ -79,9 +79,11 @@ public class MyClient
                     onDisconnected();
                 }
                 
-                // Shutdown throws if the socket never connected; the catch then sends that to
-                // onErrorHandler, and Close is skipped.
-                _socket.Shutdown(SocketShutdown.Both);
+                // Shutdown runs only on a connected socket, so Close runs either way.
+                if (_socket.Connected)
+                {
+                    _socket.Shutdown(SocketShutdown.Both);
+                }
 
                 _socket.Close();
             }                    
@@ -137,9 +139,12 @@ public class MyClient
                 Close();
             }
         }
-        catch
+        catch (System.Exception ex)
         {
-            
+            if (onErrorHandler != null)
+            {
+                onErrorHandler(1, "ReceiveData Error", ex);
+            }
         }
         
     }

@@ -8,7 +8,7 @@ public class ParserTests
     [Fact]
     public void JoinTableDataReadsTheTableAndOpponents()
     {
-        var data = new JoinTableData(Msg("j|0|x|3|9000|2000|Ann|x|T1|50|100|1000|5000|3,2000,Ann,0,,0,0-5,1500,Bob,1,,0,0"));
+        var data = new JoinTableData(Msg("j|0|x|3|9000|2000|Ann|x|T1|50|100|1000|5000|3,2000,Ann,0,,0,0-5,1500.5,Bob,1,,0,0"));
 
         Assert.Equal(3, data.mine.num_seat);
         Assert.Equal(2000f, data.mine.user_buy_money);
@@ -18,6 +18,7 @@ public class ParserTests
         var other = Assert.Single(data.opponents);
         Assert.Equal(5, other.num_seat);
         Assert.Equal("Bob", other.user_nick_name);
+        Assert.Equal(1500.5f, other.user_buy_money);
         Assert.False(data.playing);
     }
 

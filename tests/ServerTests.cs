@@ -58,7 +58,7 @@ public class ServerTests : EngineTest
     }
 
     [Fact]
-    public void CommandPassesNumberedFramesOnAsksForAGapAndAnswersPings()
+    public void CommandPassesNumberedFramesOnAsksForAGapAgainAfterItsTimeoutResendsAndAnswersPings()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -72,9 +72,16 @@ public class ServerTests : EngineTest
         WriteFrame(server, "1:SCHAT|ann|hello");
         Assert.True(WaitFor(() => received.Count == 1));
         WriteFrame(server, "3:SCHAT|ann|lost");
-        Assert.EndsWith(":0:H2", ReadFrame(server));
+        Assert.Equal("0:H2", ReadFrame(server));
+        Thread.Sleep(3500);
+        WriteFrame(server, "4:SCHAT|ann|lost");
+        Assert.Equal("0:H2", ReadFrame(server));
         WriteFrame(server, "2:P77|x");
-        Assert.EndsWith(":PP77", ReadFrame(server));
+        Assert.Equal("1:P77", ReadFrame(server));
+        cmd.SendString("CHAT|hi");
+        Assert.Equal("2:CHAT|hi", ReadFrame(server));
+        WriteFrame(server, "0:H2");
+        Assert.Equal("2:CHAT|hi", ReadFrame(server));
 
         Assert.Equal(new[] { "SCHAT|ann|hello" }, received);
         cmd.Close();

@@ -55,7 +55,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private volatile bool _done;
 
@@ -72,6 +72,7 @@ namespace UnityEngine
         public string error { get; private set; }
         public string text { get; private set; }
         public override bool keepWaiting { get { return !_done; } }
+        public void Dispose() { }
     }
 }
 

@@ -292,7 +292,7 @@ namespace GameServerStub
         private void OnPayload(Connection connection, string payload)
         {
             if (payload.StartsWith("P")) return;
-            if (payload.StartsWith("0:H") || payload.StartsWith("H"))
+            if (payload.StartsWith("H"))
             {
                 int.TryParse(payload.Substring(payload.IndexOf('H') + 1), out int from);
                 connection.Resend(from);
