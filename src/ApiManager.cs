@@ -231,7 +231,7 @@ public class ApiManager : Singleton<ApiManager>
         form.AddField("_id", userName);
         form.AddField("_accessToken", accesstoken);
 
-        using (UnityWebRequest w = UnityWebRequest.Post(GetUrl(_loginfbUri), form))
+        using (UnityWebRequest w = UnityWebRequest.Post(GetUrl(_loginGpgsUri), form))
         {
             yield return w.SendWebRequest();
 
@@ -356,9 +356,6 @@ public class ApiManager : Singleton<ApiManager>
 
                 PlayerInfomation infomation = JsonUtility.FromJson<PlayerInfomation>(data);
 
-                Player.nickName = infomation.nickName;
-                Player.gender = infomation.gender;
-
                 if (infomation.errorCode != 0)
                 {
                     if (OnUpdateInfoResult != null)
@@ -368,6 +365,9 @@ public class ApiManager : Singleton<ApiManager>
                 }
                 else
                 {
+                    Player.nickName = infomation.nickName;
+                    Player.gender = infomation.gender;
+
                     if (OnUpdateInfoResult != null)
                     {
                         OnUpdateInfoResult(true, data);

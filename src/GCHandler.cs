@@ -17,15 +17,15 @@ public class GCHandler : MonoBehaviour
     private void AuthCallback(bool result,string error)
     {
 
-        if (OnLoginResult != null)
-        {
-            OnLoginResult(result,error);
-        }
-
         if (result)
         {
             UserName = Social.localUser.id;
             Password = this.UserName;
+        }
+
+        if (OnLoginResult != null)
+        {
+            OnLoginResult(result,error);
         }
     }
 

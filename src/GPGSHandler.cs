@@ -18,15 +18,15 @@ public class GPGSHandler : MonoBehaviour
     private void AuthCallback(bool result,string error)
     {
 
-        if (OnLoginResult != null)
-        {
-            OnLoginResult(result,error);
-        }
-
         if (result)
         {
             UserName = Social.localUser.id;
             Password = this.UserName;
+        }
+
+        if (OnLoginResult != null)
+        {
+            OnLoginResult(result,error);
         }
     }
 

@@ -146,11 +146,10 @@ public class LoginManager : MonoBehaviour
     {
         ApiManager.Instance.UseTypeLoginSave = TypeLogin.Normal;
         NetworkController.Instance.CallConnectToserver();
-        StartCoroutine(ApiManager.Instance.Login(m_InputUserNameLogin.text, m_InputPasswordLogin.text));
-        Loading.Instance.Show();
         if (ValidateLogin())
         {
-
+            StartCoroutine(ApiManager.Instance.Login(m_InputUserNameLogin.text, m_InputPasswordLogin.text));
+            Loading.Instance.Show();
         }
     }
 

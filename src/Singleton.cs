@@ -24,7 +24,7 @@ public class Singleton<T> : MonoBehaviour where T : Object
                 Debug.Log("m_Instance: " + (m_Instance != null));
                 if (m_TypeRef == Type.Singleton && m_Instance != null)
                 {
-                    DontDestroyOnLoad(m_Instance as GameObject);
+                    DontDestroyOnLoad(m_Instance);
                 }
             }
 

@@ -138,6 +138,22 @@ public class ComponentTests : EngineTest
     }
 
     [Fact]
+    public void ASingletonReadBeforeItWakesStaysThroughASceneChange()
+    {
+        Notification read = null;
+        Engine.Build(() =>
+        {
+            new GameObject("Notification").AddComponent<Notification>();
+            read = Notification.Instance;
+        });
+        Engine.RegisterScene("Next", () => { });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
+        Frames(1);
+
+        Assert.True(read != null && Notification.Instance == read);
+    }
+
+    [Fact]
     public void SoundPlaysByNameAnyCaseAndOneShotsByExactName()
     {
         var clip = new AudioClip { name = "win-clip" };

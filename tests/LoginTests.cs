@@ -67,6 +67,12 @@ public class LoginTests : StartTest
         Assert.DoesNotContain("_gcLoginButton", screen);
         Assert.DoesNotContain("_gpgsLoginButton", screen);
         Assert.Contains("not shown: _gcLoginButton", Run("click _gcLoginButton"));
+        foreach (TypeLogin kind in new[] { TypeLogin.GameCenter, TypeLogin.Google })
+        {
+            SocialManager.Instance.UserName = null;
+            SocialManager.Instance.Login(kind);
+            Assert.Equal(Engine.LocalUserId, SocialManager.Instance.UserName);
+        }
 
         Run("click _guestLoginButton", "wait 1", "type m_InputNickName Guesty", "call LoginManager.PickCharacter", "wait 1");
 
