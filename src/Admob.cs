@@ -268,12 +268,16 @@ public class Admob : Singleton<Admob>
     #region Video
     IEnumerator LoadAds()
     {
-        // A new interstitial is made for every load; handlers are moved onto it so only the
-        // current one reports events.
+        // A new interstitial is made for every load; the previous one leaves its handlers and is
+        // destroyed, so only the current one reports events.
+        RemoveAdEvent();
+        if (m_AdsView != null)
+        {
+            m_AdsView.Destroy();
+        }
         m_AdsView = new InterstitialAd(m_AdsId.interstitialId);
 
         // Add Event Handlers         
-        RemoveAdEvent();
         AddEvents();
         m_AdsView.LoadAd(RequestAd());
         yield return 0;

@@ -248,7 +248,7 @@ public class GameController : MonoBehaviour
                         continue;
                     }
 
-                    if (player == _minePlayer)
+                    if (player == _minePlayer && result.user_win_money > 0)
                     {
                         SoundManager.Instance.Sfx.PlayOneShot("PlayerWin");
                     }
@@ -545,8 +545,14 @@ public class GameController : MonoBehaviour
             _allCoinInTable.text = CurrencyHelper.Convert(allCoinInTable);
             PlayerHandler smallPlayer = FindPlayer(data.seatSmallBind);
             PlayerHandler bigPlayer = FindPlayer(data.seatBigBind);
-            smallPlayer.Coin = data.UserSmallMoney;
-            bigPlayer.Coin = data.UserBiglMoney;
+            if (smallPlayer != null)
+            {
+                smallPlayer.Coin = data.UserSmallMoney;
+            }
+            if (bigPlayer != null)
+            {
+                bigPlayer.Coin = data.UserBiglMoney;
+            }
             // The turn timer is one second shorter than the server value, e.g. a countDown of 15
             // gives 14 seconds on screen.
             _timeCountDown = data.countDown - 1;
@@ -672,7 +678,12 @@ public class GameController : MonoBehaviour
             // Same one-second reduction as in OnSHCard, applied when joining a hand already in
             // progress.
             _timeCountDown = data.count_down - 1;
-            int dealerSeat = data.dealer_station;
+            // The dealer's seat turns into a chair as in ChangeChair.
+            int dealerSeat = data.dealer_station - _amounSubSeat;
+            if (dealerSeat <= 0)
+            {
+                dealerSeat += 8;
+            }
             Vector3 dealerPos = _chains.Chains[dealerSeat - 1].PosDealer;
             _dealerIcon.transform.position = dealerPos;
             _allCoinInTable.text = CurrencyHelper.Convert(data.table_all_money);

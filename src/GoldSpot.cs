@@ -15,7 +15,7 @@ public class GoldSpot : MonoBehaviour
     [SerializeField] protected int[] prices = new int[15];
     private int priceTotal = 0;
 
-    private void OnEnable()
+    private void Start()
     {
         DisplayPriceList();
 

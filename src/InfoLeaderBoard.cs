@@ -4,7 +4,7 @@ using UnityEngine;
 /// Leaderboard entry. Every field is nullable, so a value that was never set reads back as null
 /// rather than zero or false.
 /// </summary>
-public class InfoLeaderBoard : MonoBehaviour
+public class InfoLeaderBoard
 {
     private int? rank;
     private string nickName;

@@ -22,7 +22,6 @@ public class InfoTimeProgress : MonoBehaviour
         }
         else
         {
-            _initSize = 0;
             _width = 0;
         }
 

@@ -35,6 +35,13 @@ public class InfomationPopupManager : MonoBehaviour
         TabSelected(0);
     }
 
+    private void OnDisable()
+    {
+        btnInfomationUnSelected.onClick.RemoveAllListeners();
+        btnFriendUnSelected.onClick.RemoveAllListeners();
+        btnInventoryUnSelected.onClick.RemoveAllListeners();
+    }
+
     private void ResetUI()
     {
         btnInfomationUnSelected.gameObject.SetActive(true);

@@ -25,6 +25,11 @@ public class MissionPopupManager : MonoBehaviour
         });
         TabSelect(0);
     }
+    private void OnDisable()
+    {
+        btnMission.onClick.RemoveAllListeners();
+        btnAchievement.onClick.RemoveAllListeners();
+    }
     private void ResetUI()
     {
         btnMission.interactable = true;

@@ -13,6 +13,7 @@ public class Notification : Singleton<Notification>
     {
         _textNotify.text = text;
         _rootPanel.SetActive(true);
+        _bar.DOKill();
         _bar.DOAnchorPosY(0, 0);
         var seq = DOTween.Sequence();
         seq.Play();

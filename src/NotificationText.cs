@@ -26,6 +26,7 @@ public class NotificationText : MonoBehaviour
             }
             else
             {
+                StopAllCoroutines();
                 StartCoroutine(ShowDot());
             }
         }

@@ -61,6 +61,7 @@ public class PanelChat : MonoBehaviour
 
         if (messages.Count >= 50)
         {
+            Destroy(messages[0]);
             messages.RemoveAt(0);
         }
 

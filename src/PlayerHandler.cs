@@ -41,6 +41,7 @@ public class PlayerHandler : MonoBehaviour
     protected PlayerData _data;
     protected ChairData _chair;
     protected List<CardInfo> _cards = new List<CardInfo>();
+    protected Tween _emotionHide;
 
     public string GetNameByCardCode(int cardCode)
     {
@@ -147,7 +148,8 @@ public class PlayerHandler : MonoBehaviour
     {
         _emotion.gameObject.SetActive(true);
         _emotion.sprite = _emotionData.GetEmotion(type);
-        DOVirtual.DelayedCall(3f, () => { _emotion.gameObject.SetActive(false); });
+        _emotionHide.Kill();
+        _emotionHide = DOVirtual.DelayedCall(3f, () => { _emotion.gameObject.SetActive(false); });
     }
 
     public void CardCodeText(int code)

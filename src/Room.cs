@@ -66,8 +66,12 @@ public class Room : MonoBehaviour
         {
             return prize / 1000000 + "M";
         }
+        else if (prize / 1000 > 0)
+        {
+            return prize / 1000 + "K";
+        }
 
-        return prize / 1000 + "K";
+        return prize.ToString();
     }
 
 }

@@ -26,6 +26,7 @@ public class Sound : MonoBehaviour
     }
 
     protected float _volume;
+    protected SoundData _playing;
 
     [SerializeField]
     protected string _keyVolumeSave = "KeyVolumeSaveSound";
@@ -53,13 +54,16 @@ public class Sound : MonoBehaviour
             _volume = value;
             _volume = Mathf.Clamp01(_volume);
 
-            // A new value reaches the source only on the next Play.
+            // A new value reaches the source at once for the sound that Play started.
+            if (_playing != null)
+                _source.volume = _volume * _playing.volume;
             PlayerPrefs.SetFloat(_keyVolumeSave, _volume);
         }
     }
 
     protected void Play(SoundData sound)
     {
+        _playing = sound;
         _source.pitch = sound.pitch;
         _source.clip = sound.clip;
         // Output level is master times entry volume, e.g. 0.5 * 0.8 = 0.4.

@@ -93,6 +93,13 @@ public class TableTests : StartTest
             Assert.Contains(HandNames, name => screen.Contains(who + "/_textCall: " + name));
         Assert.Contains(HandNames, name => screen.Contains("MainPlayer(Clone)/_cardCode: " + name));
         Assert.Equal(4000f, All<PlayerHandler>().Sum(p => p.Coin));
+
+        // A bare start clears the table, and a deal whose small blind seat was just left still deals.
+        int me = Me.NumSeat, robot = All<PlayerHandler>().Single(p => p != Me).NumSeat, left = Enumerable.Range(1, 8).First(s => s != me && s != robot);
+        Server.Table.Broadcast(EventNetwork.SHOLDEMSTART);
+        Assert.DoesNotContain("WINER", WaitForScreen("Waiting for start game"));
+        Server.Table.Broadcast(EventNetwork.SHCARD + "|" + me + "|" + left + "|" + robot + "|" + me + ",1900-" + robot + ",1900|15|150|Ah,Kd|x|x|77");
+        WaitForScreen("[sprite Kd]");
     }
 
     [Fact]
@@ -174,6 +181,10 @@ public class TableTests : StartTest
         Assert.True(chatButton.image.color.a < 1f);
 
         Assert.Contains("_contentParent/ChatLine(Clone): Alice: hello table", Run("click _chatButton", "screen"));
+        for (int i = 2; i <= 50; i++) Run("type _inputChat line " + i, "click _sendButton");
+        string screen = WaitForScreen("ChatLine(Clone)#49: Alice: line 50");
+        Assert.Equal(49, Regex.Matches(screen, @"ChatLine\(Clone\)").Count);
+        Assert.DoesNotContain("hello table", screen);
     }
 
     [Fact]
