@@ -23,7 +23,8 @@ public class GameStart
     public GameStart(int httpPort, int tcpPort, TextWriter output)
     {
         _out = output;
-        Engine.HttpProxy = "http://127.0.0.1:" + httpPort;
+        Engine.HttpProxy = "https://127.0.0.1:" + httpPort;
+        Engine.TrustedCertificateFile = Path.Combine(Path.GetTempPath(), "holdem-server-" + httpPort + ".cer");
         Scenes.Register();
         Scenes.Persistent(httpPort, tcpPort);
         Engine.LoadScene("Login");

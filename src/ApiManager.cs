@@ -97,7 +97,7 @@ public class ApiManager : Singleton<ApiManager>
         get
         {
             var ip = IPAddress.Parse(host.Address);
-            return "http://" + new IPEndPoint(ip, host.Port) + login;
+            return "https://" + new IPEndPoint(ip, host.Port) + login;
         }
     }
 
@@ -106,7 +106,7 @@ public class ApiManager : Singleton<ApiManager>
         get
         {
             var ip = IPAddress.Parse(host.Address);
-            return "http://" + new IPEndPoint(ip, host.Port) + _logout;
+            return "https://" + new IPEndPoint(ip, host.Port) + _logout;
         }
     }
 
@@ -115,7 +115,7 @@ public class ApiManager : Singleton<ApiManager>
         get
         {
             var ip = IPAddress.Parse(host.Address);
-            return "http://" + new IPEndPoint(ip, host.Port) + register;
+            return "https://" + new IPEndPoint(ip, host.Port) + register;
         }
     }
 
@@ -124,14 +124,14 @@ public class ApiManager : Singleton<ApiManager>
         get
         {
             var ip = IPAddress.Parse(host.Address);
-            return "http://" + new IPEndPoint(ip, host.Port) + _updateInfo;
+            return "https://" + new IPEndPoint(ip, host.Port) + _updateInfo;
         }
     }
 
     public string GetUrl(string api)
     {
         var ip = IPAddress.Parse(host.Address);
-        return "http://" + new IPEndPoint(ip, host.Port) + api;
+        return "https://" + new IPEndPoint(ip, host.Port) + api;
     }
 
     public IEnumerator Login(string userName, string password)

@@ -30,9 +30,15 @@ public class ServerTests : EngineTest
         server.Table.JoinPause = 0.2f;
         server.Table.HandPause = 30f;
         server.Start();
-        Engine.HttpProxy = "http://127.0.0.1:" + server.HttpPort;
-        using (var warm = new HttpClient()) warm.GetAsync(Engine.HttpProxy).Wait();
+        Engine.HttpProxy = "https://127.0.0.1:" + server.HttpPort;
+        using (HttpClient warm = Https()) warm.GetAsync(Engine.HttpProxy).Wait();
         return server;
+    }
+
+    /// <summary>A client of the server stand-in that trusts its certificate alone.</summary>
+    private static HttpClient Https()
+    {
+        return new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) => certificate.Thumbprint == GameServer.Certificate.Thumbprint });
     }
 
     private static void WriteFrame(Socket socket, string frame)
@@ -132,9 +138,9 @@ public class ServerTests : EngineTest
 
     internal static (string guid, string name) Register(GameServer server, string name, string nickName = "")
     {
-        using (var http = new HttpClient())
+        using (HttpClient http = Https())
         {
-            string url = "http://127.0.0.1:" + server.HttpPort;
+            string url = "https://127.0.0.1:" + server.HttpPort;
             var form = new Dictionary<string, string> { ["userName"] = name, ["passwordMD5"] = "secret1", ["passwordMD5Check"] = "secret1", ["nickName"] = nickName };
             string reply = http.PostAsync(url + "/register", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
             return (JsonUtility.FromJson<PlayerInfomation>(reply).userGuid, name);

@@ -1,10 +1,13 @@
 // Stand-in for the engine's web requests (UnityEngine.Networking.UnityWebRequest, WWW, WWWForm):
-// real HTTP through HttpClient, form-encoded posts, and a proxy setting for every host that is not
-// this machine.
+// real HTTP and HTTPS through HttpClient, form-encoded posts, a proxy setting for every host that is
+// not this machine, and one more trusted certificate as a setting.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -27,10 +30,24 @@ namespace UnityEngine
                 if (s_client == null || s_proxy != Engine.HttpProxy)
                 {
                     s_proxy = Engine.HttpProxy;
-                    var handler = new HttpClientHandler { UseProxy = true, Proxy = new WebProxy(s_proxy) { BypassProxyOnLocal = true } };
+                    var handler = new HttpClientHandler { UseProxy = true, Proxy = new WebProxy(s_proxy) { BypassProxyOnLocal = true }, ServerCertificateCustomValidationCallback = Trusts };
                     s_client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
                 }
                 return s_client;
+            }
+        }
+
+        /// <summary>A certificate that the system trusts, or one whose chain ends at the trusted certificate file.</summary>
+        private static bool Trusts(HttpRequestMessage request, X509Certificate2 certificate, X509Chain systemChain, SslPolicyErrors errors)
+        {
+            if (errors == SslPolicyErrors.None) return true;
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors || !File.Exists(Engine.TrustedCertificateFile)) return false;
+            using (var chain = new X509Chain())
+            {
+                chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                chain.ChainPolicy.CustomTrustStore.Add(X509CertificateLoader.LoadCertificateFromFile(Engine.TrustedCertificateFile));
+                return chain.Build(certificate);
             }
         }
 

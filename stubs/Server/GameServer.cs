@@ -4,8 +4,12 @@
 // Command expects, with one table (Table.cs).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
@@ -95,6 +99,9 @@ namespace GameServerStub
         public const long StartGold = 20000;
         public static readonly long[] SpinPrizes = { 100, 200, 500, 1000, 2000, 5000, 100, 200, 500, 1000, 2000, 10000 };
 
+        /// <summary>The HTTPS certificate for 127.0.0.1, made once a process; each start writes its public part to CertificateFile.</summary>
+        public static readonly X509Certificate2 Certificate = MakeCertificate();
+
         private readonly object _lock = new object();
         private readonly List<Account> _accounts = new List<Account>();
         private readonly Dictionary<string, Connection> _connections = new Dictionary<string, Connection>();
@@ -119,7 +126,8 @@ namespace GameServerStub
         public void Start()
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
-            builder.WebHost.UseUrls("http://127.0.0.1:" + HttpPort);
+            builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, HttpPort, listen => listen.UseHttps(Certificate)));
+            File.WriteAllBytes(CertificateFile(HttpPort), Certificate.Export(X509ContentType.Cert));
             builder.Logging.ClearProviders();
             _web = builder.Build();
             MapApi(_web);
@@ -138,7 +146,23 @@ namespace GameServerStub
                 }
             }) { IsBackground = true };
             _ticker.Start();
-            Console.WriteLine("server: http on 127.0.0.1:" + HttpPort + ", tcp on 127.0.0.1:" + TcpPort);
+            Console.WriteLine("server: https on 127.0.0.1:" + HttpPort + " (certificate " + CertificateFile(HttpPort) + "), tcp on 127.0.0.1:" + TcpPort);
+        }
+
+        /// <summary>Where the certificate of the server on this port is, for the game to trust.</summary>
+        public static string CertificateFile(int httpPort) { return Path.Combine(Path.GetTempPath(), "holdem-server-" + httpPort + ".cer"); }
+
+        private static X509Certificate2 MakeCertificate()
+        {
+            using (RSA key = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                var names = new SubjectAlternativeNameBuilder();
+                names.AddIpAddress(IPAddress.Loopback);
+                request.CertificateExtensions.Add(names.Build());
+                using (X509Certificate2 made = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)))
+                    return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
+            }
         }
 
         /// <summary>Serves until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
