@@ -181,6 +181,7 @@ namespace GameServerStub
             lock (_lock)
                 foreach (Connection c in _connections.Values) c.Close();
             _web?.StopAsync().Wait();
+            File.Delete(CertificateFile(HttpPort));
         }
 
         // ---- accounts and HTTP ----
