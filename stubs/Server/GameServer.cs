@@ -319,7 +319,7 @@ namespace GameServerStub
             if (payload.StartsWith("P")) return;
             if (payload.StartsWith("H"))
             {
-                int.TryParse(payload.Substring(payload.IndexOf('H') + 1), out int from);
+                int.TryParse(payload.Substring(1), out int from);
                 connection.Resend(from);
                 return;
             }
