@@ -20,11 +20,11 @@ using UnityEngine;
         bool ClientIsHead = true;
         int ClientHeadLength;
 
-        private int _baotou;
+        private int _sequence;
         private System.Timers.Timer _getPackageTimer;
         private bool _isGetPackage;
         private MyClient _myClient;
-        private int _nowDo;
+        private int _expectedSequence;
         private List<Package> _sendList;
         private System.Timers.Timer _timer;
         public Action<bool> OnConnected;
@@ -68,8 +68,8 @@ using UnityEngine;
                 _getPackageTimer = new System.Timers.Timer(3000.0);
                 _getPackageTimer.AutoReset = false;
                 _getPackageTimer.Elapsed += OnGetPackageTimerEvent;
-                _baotou = 0;
-                _nowDo = 1;
+                _sequence = 0;
+                _expectedSequence = 1;
                 _sendList = new List<Package>();
                 _isGetPackage = false;
             }
@@ -80,8 +80,8 @@ using UnityEngine;
 
         private void NewComm()
         {
-            _baotou = 0;
-            _nowDo = 1;
+            _sequence = 0;
+            _expectedSequence = 1;
             _sendList.Clear();
         }
 
@@ -125,17 +125,17 @@ using UnityEngine;
 
         private void ReceiveMessage(string Message)
         {          
-            int baoTou = 0;
+            int sequence = 0;
             string Rstring = null;
             try
             {
-                int num = Message.IndexOf(":");
-                if (num <= 0)
+                int colon = Message.IndexOf(":");
+                if (colon <= 0)
                 {
                     return;
                 }
-                baoTou = int.Parse(Message.Substring(0, num));
-                Rstring = Message.Substring(num + 1);
+                sequence = int.Parse(Message.Substring(0, colon));
+                Rstring = Message.Substring(colon + 1);
             }
             catch (Exception)
             {
@@ -145,40 +145,40 @@ using UnityEngine;
             {
                 if (Rstring != null)
                 {
-                    ReceiveMessage(baoTou, Rstring);
+                    ReceiveMessage(sequence, Rstring);
                 }
             }
         }
 
-        private void ReceiveMessage(int baoTou, string Rstring)
+        private void ReceiveMessage(int sequence, string Rstring)
         {
             try
             {
-                string text = Rstring.Substring(0, 1);
+                string type = Rstring.Substring(0, 1);
                 // A resend request or a ping carries its number after its type letter; any other
                 // message keeps its name in field 0.
-                string[] array = (text == "H" || text == "P" ? Rstring.Substring(1) : Rstring).Split('|');
-                if (text == "H")
+                string[] fields = (type == "H" || type == "P" ? Rstring.Substring(1) : Rstring).Split('|');
+                if (type == "H")
                 {
                     lock (_sendList)
                     {
-                        Debug.Log(array[0]);
-                        bool flag = false;
+                        Debug.Log(fields[0]);
+                        bool found = false;
                         for (int i = 0; i < _sendList.Count; i++)
                         {
-                            if (_sendList[i].BaoTou.ToString() == array[0])
+                            if (_sendList[i].Sequence.ToString() == fields[0])
                             {
-                                flag = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (found)
                         {
                             for (int j = 0; j < _sendList.Count; j++)
                             {
-                                if (_sendList[j].BaoTou >= int.Parse(array[0]))
+                                if (_sendList[j].Sequence >= int.Parse(fields[0]))
                                 {
-                                    SendString(_sendList[j].BaoTou.ToString() + ":" + _sendList[j].SendStr, false);
+                                    SendString(_sendList[j].Sequence.ToString() + ":" + _sendList[j].SendStr, false);
                                     System.Threading.Thread.Sleep(1);
 
                                 }
@@ -192,26 +192,26 @@ using UnityEngine;
                 }
                 else
                 {
-                    Debug.Log("R>>>>> " + baoTou + ":" + Rstring);
-                    if (baoTou != _nowDo)
+                    Debug.Log("R>>>>> " + sequence + ":" + Rstring);
+                    if (sequence != _expectedSequence)
                     {
                         if (_isGetPackage)
                         {
                             return;
                         }
-                        SendString("0:H" + _nowDo, false);
+                        SendString("0:H" + _expectedSequence, false);
                         _isGetPackage = true;
                         _getPackageTimer.Start();
                     }
                     else
                     {
-                        _nowDo++;
+                        _expectedSequence++;
                         if (_isGetPackage)
                         {
                             _isGetPackage = false;
                             _getPackageTimer.Stop();
                         }
-                        Receive(text, array);
+                        Receive(type, fields);
                     }
                 }
             }
@@ -221,30 +221,30 @@ using UnityEngine;
             }
         }
 
-        void Receive(string Frist_str, string[] r_str)
+        void Receive(string type, string[] fields)
         {
-            switch (Frist_str)
+            switch (type)
             {
                 case "P":
-                    SendString("P" + r_str[0]);
+                    SendString("P" + fields[0]);
                     break;
 
                 case "S":
                     if (onReceiveData != null)
                     {
-                        onReceiveData(r_str);
+                        onReceiveData(fields);
                     }
                     break;
 
                 default:
                     if (onReceiveData != null)
-                        onReceiveData(r_str);
+                        onReceiveData(fields);
                     break;
             }
 
         }
 
-        private int toi(byte[] bts)
+        private int toInt(byte[] bts)
         {
             if (bts.Length < 4) return 0;
             return bts[0] + (bts[1] << 8) + (bts[2] << 16) + (bts[3] << 24);
@@ -268,7 +268,7 @@ using UnityEngine;
                         {
                             byte[] Head = new byte[4];
                             Buffer.BlockCopy(ClientBuffer, 0, Head, 0, 4);
-                            ClientHeadLength = toi(Head);
+                            ClientHeadLength = toInt(Head);
                             ClientBufferLength = ClientBufferLength - 4;
                             Buffer.BlockCopy(ClientBuffer, 4, ClientBuffer, 0, ClientBufferLength);
                             ClientIsHead = false;
@@ -317,17 +317,17 @@ using UnityEngine;
                     {
                         if (TorF)
                         {
-                            _baotou++;
+                            _sequence++;
                             _sendList.Add(new Package
                             {
-                                BaoTou = _baotou,
+                                Sequence = _sequence,
                                 SendStr = sendStr
                             });
                             if (_sendList.Count > 50)
                             {
                                 _sendList.RemoveAt(0);
                             }
-                            sendStr = _baotou.ToString() + ":" + sendStr;
+                            sendStr = _sequence.ToString() + ":" + sendStr;
                         }
                         if (!isP)
                             Debug.Log("S>>>>> " + sendStr);

@@ -1,18 +1,18 @@
 /// <summary>
-/// Holds a header code and the text to send; BaoTou starts at -1 until it is set.
+/// Holds a sequence number and the text to send; Sequence starts at -1 until it is set.
 /// </summary>
 public class Package
 {
-    private int _baoTou = -1;
+    private int _sequence = -1;
     private string _sendStr;
 
     public Package()
     {
     }
-    public int BaoTou
+    public int Sequence
     {
-        get { return _baoTou; }
-        set { _baoTou = value; }
+        get { return _sequence; }
+        set { _sequence = value; }
     }
 
     public string SendStr
