@@ -21,7 +21,7 @@ public class NetworkController : Singleton<NetworkController>
 
     public delegate void OnErrorHandler(int errorCode, string messageError);
     public delegate void OnSendHandler();
-    public delegate void OnReceiveHandler(string returnMesasge);
+    public delegate void OnReceiveHandler(string returnMessage);
     public delegate void OnJoinedRoomHandler(JoinTableData roomData);
     public delegate void OnPlayerJoinedRoomHandler(PlayerData data);
     public delegate void OnMineLeaveHandler(int seat, float userBalance);
@@ -32,7 +32,7 @@ public class NetworkController : Singleton<NetworkController>
     public delegate void OnSHCallHandler(SHCallData data);
     public delegate void OnSHDowtHandler(SHDowtData data);
     public delegate void OnSHAllcHandler(SHAllcData data);
-    public delegate void OnSHovercHandler(ShoverData data);
+    public delegate void OnShoverHandler(ShoverData data);
     public delegate void OnSHYOUPHandler(SHYOUPData data);
     public delegate void OnSSITDownHandler(SSitDownData data);
 
@@ -66,7 +66,7 @@ public class NetworkController : Singleton<NetworkController>
     public OnSHCallHandler OnSHCall;
     public OnSHDowtHandler OnSHDowt;
     public OnSHAllcHandler OnSHAllc;
-    public OnSHovercHandler OnShover;
+    public OnShoverHandler OnShover;
     public OnSHYOUPHandler OnSHYOUP;
     public OnSSITDownHandler OnSSitDown;
     public OnBalanceAddedHandler OnBalanceAdded;
@@ -88,7 +88,7 @@ public class NetworkController : Singleton<NetworkController>
     public void Start()
     {
         System.Random rd = new System.Random();
-        // The random id in 10000..99998 is kept but not used by the code shown.
+        // The random id in 10000..99998 is kept but not used.
         _requestId = rd.Next(10000, 99999);
 
         // Subscribe before connecting so no early message or connect result is missed.
@@ -186,14 +186,13 @@ public class NetworkController : Singleton<NetworkController>
         }
     }
 
-    protected void ProcessMessageCome(string[] returnMessage)
+    protected void ProcessMessageCome(string[] strParse)
     {
-        if (returnMessage.Length > 0)
+        if (strParse.Length > 0)
         {
             // Concatenating an array logs its type name, not its contents.
-            Debug.Log("returnMessage: " + returnMessage);
+            Debug.Log("returnMessage: " + strParse);
 
-            var strParse =  returnMessage;
             // Messages with only a command and no fields are dropped, except SHOLDEMSTART, which
             // reads none.
             if(strParse.Length <= 1 && strParse[0] != "SHOLDEMSTART")
@@ -252,10 +251,10 @@ public class NetworkController : Singleton<NetworkController>
                 break;
             case "L":
                 Debug.Log("OTHER_LEAVE strParse:" + strParse);
-                var seat1 = int.Parse(strParse[2]);
+                var otherSeat = int.Parse(strParse[2]);
                 if (OnOtherLeave != null)
                 {
-                    OnOtherLeave(seat1);
+                    OnOtherLeave(otherSeat);
                 }
                 break;
             case "SHOLDEMSTART":
@@ -390,8 +389,7 @@ public class NetworkController : Singleton<NetworkController>
         // not reach the server.
         if (cmd != null)
         {
-            var requesLogout = "LOGOUT";
-            Send(requesLogout);
+            Send("LOGOUT");
             cmd.Close();
         }
     }
