@@ -20,9 +20,9 @@ public class AlgorithmPlayerRanking
 
         // Orders results by hand type, highest first, logs the best type and returns the index of
         // the player who holds it (the first such player on a tie).
-        var counts = results.OrderByDescending(c => (int)c.type);
-        Debug.Log(counts.FirstOrDefault().type);
-        win = results.IndexOf(counts.FirstOrDefault());
+        var ranked = results.OrderByDescending(c => c.type);
+        Debug.Log(ranked.FirstOrDefault().type);
+        win = results.IndexOf(ranked.FirstOrDefault());
 
         return win;
     }

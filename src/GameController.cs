@@ -150,8 +150,8 @@ public class GameController : MonoBehaviour
         {
             BuyIn bin = new BuyIn
             {
-                min = (float)_tableData.min_buy,
-                max = (float)_tableData.max_buy,
+                min = _tableData.min_buy,
+                max = _tableData.max_buy,
             };
             Debug.Log("Show popup buyin");
             this.PostEvent(EventID.ShowPanelRBet, bin);
@@ -272,7 +272,7 @@ public class GameController : MonoBehaviour
                         EffectCoin com = coin.GetComponent<EffectCoin>();
                         com.Coin = result.user_win_money;
                         com.Seat = player.Chair.Index;
-                        coin.transform.transform.DOKill(false);
+                        coin.transform.DOKill(false);
                         coin.transform.DOMove(to, 0.5f).OnComplete(()=> {
                             Destroy(coin);
                             player.PlayAnimAddCoin();
@@ -318,7 +318,7 @@ public class GameController : MonoBehaviour
         EffectCoin com = coin.GetComponent<EffectCoin>();
         com.Coin = money;
         com.Seat = player.Chair.Index;
-        coin.transform.transform.DOKill(false);
+        coin.transform.DOKill(false);
         coin.transform.DOMove(toPos, 0.3f);
         player.EffectCoin = com;
     }
@@ -855,7 +855,7 @@ public class GameController : MonoBehaviour
             GameObject obj = Instantiate(_cardPrefab, startPos, Quaternion.identity);
             CardInfo infocard = obj.GetComponent<CardInfo>();
             infocard.Data = _cardData.GetCard(cardIds[i]);
-            obj.transform.transform.DOKill(false);
+            obj.transform.DOKill(false);
             obj.transform.DOMove(_tableCards[index].position, delay).OnComplete(() =>
             {
                 // Each card is turned face up only once it reaches its slot.
@@ -892,7 +892,7 @@ public class GameController : MonoBehaviour
                 // visible.
                 pos.x += i * 0.2f;
                 pos.y += i * 0.1f;
-                obj.transform.transform.DOKill(false);
+                obj.transform.DOKill(false);
                 obj.transform.DOMove(pos, 0.2f);
                 SoundManager.Instance.Sfx.Play("sendcard");
                 yield return new WaitForSeconds(0.2f);
