@@ -51,28 +51,28 @@ public class PanelEmotion : MonoBehaviour
 
     private void SadButton()
     {
-        _sendCommand = "EMOTION" + "|" + 1;
+        _sendCommand = "EMOTION" + "|" + (int)Emotion.Sad;
         Send();
     }
 
     private void HahaButton()
     {
 
-        _sendCommand = "EMOTION" + "|" + 2;
+        _sendCommand = "EMOTION" + "|" + (int)Emotion.Haha;
         Send();
     }
 
     private void OButton()
     {
 
-        _sendCommand = "EMOTION" + "|" + 3;
+        _sendCommand = "EMOTION" + "|" + (int)Emotion.O;
         Send();
     }
 
     private void FunButton()
     {
 
-        _sendCommand = "EMOTION" + "|" + 4;
+        _sendCommand = "EMOTION" + "|" + (int)Emotion.Fun;
         Send();
     }
     private void OnDestroy()
