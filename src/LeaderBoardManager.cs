@@ -165,7 +165,7 @@ public class LeaderBoardManager : MonoBehaviour
     {
         gameObject.SetActive(false);
     }
-    private void Result(bool status, string result, string result2)
+    private void Result(bool status, string result, string ownerResult)
     {
         if (status)
         {
@@ -197,10 +197,10 @@ public class LeaderBoardManager : MonoBehaviour
             }
             Display(ListLeaderBoard);
 
-            JsonData jsondata2 = JsonMapper.ToObject(result2);
-            txtRank.text = jsondata2["Rank"].ToString();
-            txtNickName.text = jsondata2["NickName"].ToString();
-            txtCoin.text = CurrencyHelper.Format(long.Parse(jsondata2["Gold"].ToString()), ',', "$");
+            JsonData ownerData = JsonMapper.ToObject(ownerResult);
+            txtRank.text = ownerData["Rank"].ToString();
+            txtNickName.text = ownerData["NickName"].ToString();
+            txtCoin.text = CurrencyHelper.Format(long.Parse(ownerData["Gold"].ToString()), ',', "$");
         }
     }
 }
