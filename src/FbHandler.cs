@@ -73,8 +73,7 @@ public class FbHandler : MonoBehaviour
         Rect spriteRect = new Rect(0, 0, 128, 128);
         Vector2 spritePivot = new Vector2(0.5f, 0.5f);
         float pixelsPerUnit = 100;
-        Sprite sprite = Sprite.Create(texture, spriteRect, spritePivot, pixelsPerUnit);
-        return sprite;
+        return Sprite.Create(texture, spriteRect, spritePivot, pixelsPerUnit);
     }
 
     private void OnUserDownLoadPictureResult(IGraphResult result)

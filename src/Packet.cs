@@ -39,8 +39,7 @@ public class Packet
     public static byte[] ByteConverter(object obj)
     {
         string internalData = JsonUtility.ToJson(obj);
-        byte[] data = Encoding.UTF8.GetBytes(internalData);
-        return data;
+        return Encoding.UTF8.GetBytes(internalData);
 
     }
 
@@ -51,13 +50,11 @@ public class Packet
     public static T ObjectConverter<T>(byte[] data)
     {
         string jsonString = JsonConverter(data);
-        T value = JsonUtility.FromJson<T>(jsonString);
-        return value;
+        return JsonUtility.FromJson<T>(jsonString);
     }
 
     public static string JsonConverter(byte[] data)
     {
-        string jsonString = Encoding.UTF8.GetString(data);
-        return jsonString;
+        return Encoding.UTF8.GetString(data);
     }
 }

@@ -10,13 +10,11 @@ public class PacketHelper : MonoBehaviour
     public static byte[] ByteConverter(object obj)
     {
         string internalData = JsonUtility.ToJson(obj);
-        byte[] data = Encoding.UTF8.GetBytes(internalData);
-        return data;
+        return Encoding.UTF8.GetBytes(internalData);
     }
 
     public static string JsonConverter(byte[] data)
     {
-        string jsonString = Encoding.UTF8.GetString(data);
-        return jsonString;
+        return Encoding.UTF8.GetString(data);
     }
 }

@@ -59,8 +59,7 @@ public class JsonHelper
 
     public static JsonWrapper<T> Wrapper<T>(string json)
     {
-        JsonWrapper<T> v = JsonUtility.FromJson<JsonWrapper<T>>(json);
-        return v;
+        return JsonUtility.FromJson<JsonWrapper<T>>(json);
     }
 
     /// <summary>
